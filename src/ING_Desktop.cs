@@ -13,19 +13,12 @@ using Summit.Framework;
 
 using Summit;
 using Summit.Framework;
-using Summit.Framework.Communication;
 
 
 using Summit.Framework.Configuration;
 
-using Summit.Framework.JobManagement;
-using Summit.Framework.Data;
 using Summit.Framework.DesktopContent;
-using Summit.Framework.DesktopContent.StandardControls;
 
-using Summit.Framework.WorkflowTracking;
-using Summit.Framework.Versioning;
-using Summit.Framework.ProcessSteps;
 
 using MemberFilterDelegate = System.Reflection.MemberFilter;
 

@@ -8,8 +8,6 @@ using System.Diagnostics;
 using System.Timers;
 
 using System.Runtime.Remoting;
-using Diffusion;
-using Diffusion.ServiceModel;
 using Summit.Framework.Desktop;
 
 
@@ -18,9 +16,7 @@ using System.Globalization;
 using System.Collections;
 
 using Summit.Framework;
-using Summit.Framework.JobManagement;
 
-using Summit.Framework.Communication;
 
 using Summit.Framework.DesktopContent;
 using Summit.Framework.Configuration;
