@@ -110,10 +110,6 @@ namespace Summit.Framework
  		   	}
 		}
 
-		// This handler only sees exceptions raised on Windows Forms message loops. It is attached
-		// before the GUI thread starts.
-		System.Windows.Forms.Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(OnThreadException);
-
 		// The GUI runs on its own STA thread. The apartment state must be set before Start, and
 		// Join keeps Main alive until the message loop ends.
 		Thread t = new Thread ( new ThreadStart(RunMe ) );
@@ -146,8 +142,8 @@ namespace Summit.Framework
 	
 	public static void OnElapsed ( object o, ElapsedEventArgs args ) {
 		// Only the hour and minute of the exit time are compared, so the exit repeats daily at
-		// that clock time. With exit 23:59 at 23:58:59, min is 1, so there is no exit. At 23:59:59
-		// min is 0, but sec is 0 only when Now.Second is 59.
+		// that clock time. With exit 23:59 at 23:58:59, min is 1, so there is no exit. At 23:59:58
+		// and 23:59:59 min is 0, and sec is 1 or 0.
 		int hour = m_ExitDateTime.Hour - DateTime.Now.Hour;
 		int min = m_ExitDateTime.Minute - DateTime.Now.Minute;
 		int sec = 59 - DateTime.Now.Second;
@@ -157,9 +153,9 @@ namespace Summit.Framework
 			hour--;
 		}
 
-		// Seconds are tested against 59, so the once-a-second timer has roughly one tick in which
-		// to fire.
-		if ( m_ExitDateTime.Hour == DateTime.Now.Hour && min == 0 && sec == 0) {
+		// Seconds 58 and 59 are both taken, so a once-a-second timer whose ticks drift still has
+		// a tick in which to fire.
+		if ( m_ExitDateTime.Hour == DateTime.Now.Hour && min == 0 && sec <= 1) {
 			EventLogHandler.LogWarning("TaltaLinDesktop", 
 				"Quitting TaltaLin at " + m_ExitDateTime.ToLongTimeString(), 
 				EventLogHandler.NextID );
@@ -170,6 +166,10 @@ namespace Summit.Framework
 	private static void RunMe() 
 	{
 		Thread.CurrentThread.Name = "TaltaLin Main GUI Thread";
+
+		// This handler only sees exceptions raised on Windows Forms message loops. It is attached
+		// on the GUI thread, before its message loop starts.
+		System.Windows.Forms.Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(OnThreadException);
 
 		#region "Referencing a set of culture info from the config ..., if we run into trouble log and recover"
 		try 
