@@ -12,7 +12,6 @@ using System.Xml.Serialization;
 using Summit.Framework;
 
 using Summit;
-using Summit.Framework;
 
 
 using Summit.Framework.Configuration;

@@ -203,7 +203,6 @@ namespace Summit.Framework
 				EventLogHandler.NextID );
 		}
 		#endregion
-		;
 
 		#region Starting up TaltaLin
 		try {
