@@ -41,7 +41,7 @@ namespace Summit.Framework
 		// Options are matched case-sensitively except where both spellings are listed. Unknown
 		// arguments are ignored.
 		for (int i=0; i< args.Length; i++) {
-			switch (args[(i)]) {
+			switch (args[i]) {
 
 				//
 				// -c <ConfigFileName>
