@@ -144,13 +144,11 @@ namespace Summit.Framework
 		// Only the hour and minute of the exit time are compared, so the exit repeats daily at
 		// that clock time. With exit 23:59 at 23:58:59, min is 1, so there is no exit. At 23:59:58
 		// and 23:59:59 min is 0, and sec is 1 or 0.
-		int hour = m_ExitDateTime.Hour - DateTime.Now.Hour;
 		int min = m_ExitDateTime.Minute - DateTime.Now.Minute;
 		int sec = 59 - DateTime.Now.Second;
 			
 		if ( min < 0 ) {
 			min = min + 60;
-			hour--;
 		}
 
 		// Seconds 58 and 59 are both taken, so a once-a-second timer whose ticks drift still has
